@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class GameTests
+public class GameTests : System.IDisposable
 {
     Game game;
     readonly StringWriter output = new StringWriter();
@@ -19,6 +19,8 @@ public class GameTests
         System.Console.SetOut(output);
         Restart();
     }
+
+    public void Dispose() => File.Delete(PlayerPrefs.path);
 
     // A new start of the program, whose first frame loads the saved values.
     void Restart()
