@@ -103,7 +103,7 @@ public class Game
         string[] word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string arg = word.Length > 1 ? word[1] : "";
         float.TryParse(arg, out float number);
-        GameObject ball = Field("ball").FirstOrDefault(), target = null;
+        GameObject one = Field("ball").FirstOrDefault(), other = null;
         int frames = 1;
         switch (word.FirstOrDefault())
         {
@@ -114,17 +114,17 @@ public class Game
             case "drag": Input.mousePosition = new Vector3(number, 0, 0); break;
             case "release": Input.buttonUp = true; break;
             case "wait": frames = (int)Math.Round(number / frame); break;
-            case "hit": target = Field("bullet").FirstOrDefault(); break;
-            case "crash": target = tank.gameObject; break;
-            case "pickup": target = Field("coin").FirstOrDefault(); ball = tank.gameObject; break;
-            case "wall" when walls.ContainsKey(arg): target = walls[arg]; break;
+            case "hit": other = Field("bullet").FirstOrDefault(); break;
+            case "crash": other = tank.gameObject; break;
+            case "pickup": one = tank.gameObject; other = Field("coin").FirstOrDefault(); break;
+            case "wall" when walls.ContainsKey(arg): other = walls[arg]; break;
             case "focus": tank.gameObject.SendMessage("OnApplicationFocus", true); break;
             case "bench": Bench((int)number, word.Length > 2 && int.TryParse(word[2], out int n) ? n : 0); return;
             default: Console.WriteLine("Unknown command: " + line); return;
         }
-        if (word[0] == "wall" && ball != null)
-            ball.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = target, contacts = new[] { new ContactPoint2D { point = new Vector2(target.transform.position.x, ball.transform.position.y) } } });
-        else if (target != null && ball != null) Touch(ball, target);
+        if (word[0] == "wall" && one != null)
+            one.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other, contacts = new[] { new ContactPoint2D { point = new Vector2(other.transform.position.x, one.transform.position.y) } } });
+        else if (other != null && one != null) Touch(one, other);
         else if (new[] { "hit", "crash", "pickup", "wall" }.Contains(word[0])) Console.WriteLine("Nothing to touch.");
         for (int i = 0; i < frames; i++) Engine.Step(frame);
     }
