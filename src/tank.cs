@@ -6,7 +6,7 @@ public class tank : MonoBehaviour
 {
     public GameObject bullets;
 
-    float ct = 0;
+    float sinceLastShot = 0;
 
     bool move = false;
     Vector3 click;
@@ -33,13 +33,13 @@ public class tank : MonoBehaviour
         {
             return;
         }
-        ct += Time.deltaTime;
+        sinceLastShot += Time.deltaTime;
         // Shot interval in seconds is 0.425 - 0.025 × fire speed level, so level 1 fires every 0.4
         // s and level 5 every 0.3 s. From level 17 up the threshold is zero or negative, so a
         // bullet spawns every frame.
-        if (ct > (0.425f - (Upgrades.singleton.fireSp * 0.025f)))
+        if (sinceLastShot > (0.425f - (Upgrades.singleton.fireSp * 0.025f)))
         {
-            ct = 0;
+            sinceLastShot = 0;
             GameObject g = Instantiate(bullets);
             g.transform.position = transform.position + new Vector3(0, 0.5f, 0);
             g.GetComponent<Rigidbody2D>().AddForce(new Vector2(0, 350));
