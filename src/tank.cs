@@ -60,8 +60,7 @@ public class tank : MonoBehaviour
         // then rebases on the current position. 1 pixel moves 0.01 units.
         if (move)
         {
-            Vector3 a = Input.mousePosition;
-            dif = a - click;
+            dif = Input.mousePosition - click;
             click = Input.mousePosition;
             transform.position += new Vector3(dif.x * 0.01f, 0, 0);
             // Going past ±3 snaps back to ±2.5, not to the edge itself.
