@@ -1,4 +1,4 @@
-// A test a job of ../shared/JOBS.md, then the rules they rest on, each on a new scene of the start's own.
+// Tests of what the game does when played through the start, then of the rules it rests on, each on a new scene.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -41,7 +41,7 @@ public class GameTests : System.IDisposable
     static int Count(ball ball) => int.Parse(ball.Tcount.text);
 
     [Fact]
-    public void J1_LaunchStartsTheServicesAndShowsDefaults()
+    public void LaunchStartsTheServicesAndShowsDefaults()
     {
         Assert.Contains("Appodeal: initialized with YOUR_APPODEAL_APP_KEY, types 135\nAppodeal: show 4\nGameAnalytics: initialized", output.ToString());
         Assert.Equal("Best:0", game.engine.bestLabel.text);
@@ -51,7 +51,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J2_StartShowsThePointsScreenAndSpawnsBallsEveryFiveSeconds()
+    public void StartShowsThePointsScreenAndSpawnsBallsEveryFiveSeconds()
     {
         Play("wait 1", "start");
         Assert.False(game.engine.mainMenu.activeSelf);
@@ -64,7 +64,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J3_BallSlidesToTheMiddleThenFallsTowardTheFarSide()
+    public void BallSlidesToTheMiddleThenFallsTowardTheFarSide()
     {
         game.upgrades.firePw = 3;
         Play("wait 1", "start");
@@ -83,7 +83,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J4_TankFiresAtItsLevelOnlyDuringARun()
+    public void TankFiresAtItsLevelOnlyDuringARun()
     {
         game.upgrades.fireSp = 5;
         Play("wait 1");
@@ -96,7 +96,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J5_DraggingMovesTheTankOnlyDuringARun()
+    public void DraggingMovesTheTankOnlyDuringARun()
     {
         Play("press 100", "drag 200", "release");
         Assert.Equal(0, game.tank.transform.position.x);
@@ -105,7 +105,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J6_HitsLowerTheCountAndSplitTheBallAtZero()
+    public void HitsLowerTheCountAndSplitTheBallAtZero()
     {
         Play("start", "wait 0.5");
         ball ball = Ball();
@@ -134,7 +134,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J7_WallHitPushesTheBallAwayFromThatWall()
+    public void WallHitPushesTheBallAwayFromThatWall()
     {
         Play("start", "wait 2");
         Rigidbody2D body = Ball().GetComponent<Rigidbody2D>();
@@ -146,7 +146,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J8_CoinPickedUpInTheMenuCounts()
+    public void CoinPickedUpInTheMenuCounts()
     {
         Object.Instantiate(game.coinPrefab);
         Play("pickup");
@@ -155,7 +155,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J9_BallReachingTheTankEndsTheRunAndSaves()
+    public void BallReachingTheTankEndsTheRunAndSaves()
     {
         Play("start", "wait 0.5", "hit");
         Object.Instantiate(game.coinPrefab);
@@ -170,7 +170,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J10_TabsSelectTheStatAndUpgradeBuysALevel()
+    public void TabsSelectTheStatAndUpgradeBuysALevel()
     {
         PlayerPrefs.SetInt("coins", 12);
         Restart();
@@ -186,7 +186,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J11_RegainedFocusResumesAds()
+    public void RegainedFocusResumesAds()
     {
         game.tank.gameObject.SendMessage("OnApplicationFocus", false);
         Assert.DoesNotContain("resumed", output.ToString());
@@ -195,7 +195,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J12_BenchmarkSpawnsEitherKindOfText()
+    public void BenchmarkSpawnsEitherKindOfText()
     {
         Play("bench 0 5", "bench 1 3");
         Assert.Contains("5 TextMeshPro texts at 0,0, one: \"@\" size 96 colour 255,255,0,255 Center", output.ToString());
@@ -203,7 +203,7 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
-    public void J13_ProgressSurvivesARestart()
+    public void ProgressSurvivesARestart()
     {
         PlayerPrefs.SetInt("coins", 6);
         Restart();
